@@ -1,0 +1,271 @@
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+using IxbeRio.AirportManagement.AirportInformation.Caching;
+using IxbeRio.AirportManagement.AirportInformation.Managers;
+using System;
+using static System.Math;
+using Volo.Abp.Domain.Repositories;
+using Volo.Abp.Domain.Services;
+using Volo.Abp.ObjectExtending;
+using IxbeRio.ObjectsComparer;
+
+namespace IxbeRio.AirportManagement.AirportInformation;
+
+/// <summary>
+/// Domain service for runway-direction obstacles; every create, update, delete and link also
+/// records a time-stamped snapshot so past states can be read back.
+/// </summary>
+public class ObstacleManager : DomainService, IObstacleManager
+{
+    protected IObjectsComparerFactory ComparerFactory => LazyServiceProvider.LazyGetRequiredService<IObjectsComparerFactory>();
+    protected IObstacleRepository ObstacleRepository => LazyServiceProvider.LazyGetRequiredService<IObstacleRepository>();
+    protected IRepository<Qfu, Guid> QfuRepository => LazyServiceProvider.LazyGetRequiredService<IRepository<Qfu, Guid>>();
+    protected IRepository<AerodromeObstacle, Guid> AerodromeObstacleRepository => LazyServiceProvider.LazyGetRequiredService<IRepository<AerodromeObstacle, Guid>>();
+    protected IObstacleSnapshotManager ObstacleSnapshotManager => LazyServiceProvider.LazyGetRequiredService<IObstacleSnapshotManager>();
+
+    #region override
+    public async Task<Obstacle> CreateAsync(Guid qfuId,
+        Guid? aerodromeObstacleId,
+        Guid? obstacleTypeId,
+        double distanceInMetersToEoT,
+        double heightInFeetToEoT,
+        double latDistanceInMetersToEoT)
+    {
+        // The next code is the maximum across all obstacles plus one, so codes are unique
+        // repository-wide rather than per runway direction; zero obstacles gives code 1.
+        var maxObstacleCode = await GetMaxObstacleCodeAsync().ConfigureAwait(false);
+        var obstacleCode = ++maxObstacleCode;
+        var qfu = await QfuRepository.GetAsync(qfuId).ConfigureAwait(false);
+
+        var obstacle = new Obstacle(GuidGenerator.Create(),
+            qfuId,
+            qfu.RunwayId,
+            qfu.AirportId,
+            aerodromeObstacleId,
+            obstacleTypeId,
+            obstacleCode,
+            qfu.QfuCode,
+            distanceInMetersToEoT,
+            heightInFeetToEoT,
+            latDistanceInMetersToEoT);
+
+        obstacle = await ObstacleRepository.InsertAsync(obstacle).ConfigureAwait(false);
+        // The first snapshot is anchored at the creation time so history starts exactly when the
+        // obstacle appears.
+        await ObstacleSnapshotManager.GetOrAddAsync(obstacle.Id, obstacle.CreationTime).ConfigureAwait(false);
+
+        return obstacle;
+    }
+
+    public async Task<Obstacle> UpdateAsync(Guid id,
+        Guid? obstacleTypeId,
+        double distanceInMetersToEoT,
+        double heightInFeetToEoT,
+        double latDistanceInMetersToEoT)
+    {
+        var obstacleInDb = await ObstacleRepository.GetAsync(id).ConfigureAwait(false);
+
+        // A throwaway Obstacle is built only to compare against the stored one; its new id and
+        // copied code and keys are never saved.
+        var updatedObstacle = new Obstacle(GuidGenerator.Create(),
+            obstacleInDb.QfuId,
+            obstacleInDb.RunwayId,
+            obstacleInDb.AirportId,
+            obstacleInDb.AerodromeObstacleId,
+            obstacleTypeId,
+            obstacleInDb.ObstacleCode,
+            obstacleInDb.QfuCode,
+            distanceInMetersToEoT,
+            heightInFeetToEoT,
+            latDistanceInMetersToEoT);
+
+        // Unchanged input returns early, so no snapshot is taken and no modification time is
+        // written.
+        if (ComparerFactory.IsEqual(updatedObstacle, obstacleInDb))
+        {
+            return obstacleInDb;
+        }
+
+        // The current state is snapshotted before the fields change, so history keeps the values
+        // as they were.
+        await ObstacleSnapshotManager.GetOrAddAsync(id).ConfigureAwait(false);
+
+        obstacleInDb.ObstacleTypeId = obstacleTypeId;
+        obstacleInDb.DistanceInMetersToEoT = distanceInMetersToEoT;
+        obstacleInDb.HeightInFeetToEoT = heightInFeetToEoT;
+        obstacleInDb.LatDistanceInMeters = latDistanceInMetersToEoT;
+        obstacleInDb = await ObstacleRepository.UpdateAsync(obstacleInDb).ConfigureAwait(false);
+
+        // LastModificationTime is read after UpdateAsync, which sets it; the latest snapshot is
+        // closed at that instant.
+        await ObstacleSnapshotManager.UnAnchorLatestSnapshotAsync(id, obstacleInDb.LastModificationTime!.Value).ConfigureAwait(false);
+
+        return obstacleInDb;
+    }
+
+    public async Task DeleteAsync(Guid id)
+    {
+        var obstacle = await ObstacleRepository.GetAsync(id).ConfigureAwait(false);
+
+        // The pre-delete state must be captured before DeleteAsync, since afterwards it can no
+        // longer be read back.
+        await ObstacleSnapshotManager.GetOrAddAsync(id).ConfigureAwait(false);
+        await ObstacleRepository.DeleteAsync(obstacle).ConfigureAwait(false);
+
+        // DeletionTime is read after DeleteAsync, which sets it; the latest snapshot is closed at
+        // that instant.
+        await ObstacleSnapshotManager.UnAnchorLatestSnapshotAsync(id, obstacle.DeletionTime!.Value).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// A null retrieveTime is passed on to the snapshot manager unchanged.
+    /// </summary>
+    public async Task<List<ObstacleCacheItem>> GetObstaclesAsync(Guid qfuId, DateTime? retrieveTime = null)
+    {
+        Expression<Func<Obstacle, bool>> predictExpression = x => x.QfuId == qfuId;
+
+        return await ObstacleSnapshotManager.GetListAsync(predictExpression, retrieveTime).ConfigureAwait(false);
+    }
+    #endregion
+
+    #region ILink
+    /// <summary>
+    /// Links an aerodrome obstacle to one runway direction; calling it again for the same pair
+    /// updates the existing obstacle instead of adding a second one.
+    /// </summary>
+    public async Task<Obstacle> LinkAsync(Guid qfuId, Guid aerodromeObstacleId)
+    {
+        // A new code is taken even when an existing link is found later, but it is used only on
+        // insert.
+        var maxObstacleCode = await GetMaxObstacleCodeAsync().ConfigureAwait(false);
+        var obstacleCode = ++maxObstacleCode;
+        var qfu = await QfuRepository.GetAsync(qfuId).ConfigureAwait(false);
+        var aerodromeObstacle = await AerodromeObstacleRepository.GetAsync(aerodromeObstacleId).ConfigureAwait(false);
+        // Runway-relative values are computed before the lookup so they serve both the update and
+        // the insert path.
+        var (distance, latDistance, height) = Convert(qfu.MagneticBearing, qfu.ToraInMeters, qfu.RunwayEndElevationInFeet, aerodromeObstacle.MagneticBearing, aerodromeObstacle.DistanceInMeters, aerodromeObstacle.ElevationInFeet);
+
+        var existedObstacle = await ObstacleRepository.FirstOrDefaultAsync(x => x.QfuId == qfuId && x.AerodromeObstacleId == aerodromeObstacleId).ConfigureAwait(false);
+
+        var newObstacle = new Obstacle(GuidGenerator.Create(), qfuId, qfu.RunwayId, qfu.AirportId, aerodromeObstacleId, aerodromeObstacle.ObstacleTypeId, obstacleCode, qfu.QfuCode, distance, height, latDistance);
+        if (existedObstacle is not null)
+        {
+            // The comparison includes the freshly allocated code and id, while only the three
+            // geometric fields are copied onto the existing record.
+            if (!ComparerFactory.IsEqual(newObstacle, existedObstacle))
+            {
+                existedObstacle.DistanceInMetersToEoT = distance;
+                existedObstacle.LatDistanceInMeters = latDistance;
+                existedObstacle.HeightInFeetToEoT = height;
+                existedObstacle = await ObstacleRepository.UpdateAsync(existedObstacle).ConfigureAwait(false);
+                await ObstacleSnapshotManager.UnAnchorLatestSnapshotAsync(existedObstacle.Id, existedObstacle.LastModificationTime!.Value).ConfigureAwait(false);
+            }
+
+            return existedObstacle;
+        }
+
+        newObstacle = await ObstacleRepository.InsertAsync(newObstacle).ConfigureAwait(false);
+        await ObstacleSnapshotManager.UnAnchorLatestSnapshotAsync(newObstacle.Id, newObstacle.CreationTime).ConfigureAwait(false);
+        return newObstacle;
+    }
+    #endregion
+
+    #region Private
+    /// <summary>
+    /// Convert Aerodrome Obstacle to Runway Obstacle
+    /// </summary>
+    /// <param name="runwayMagneticBearing"></param>
+    /// <param name="toraInMeters"></param>
+    /// <param name="runwayEndElevationInFeet"></param>
+    /// <param name="obstacleMagneticBearing"></param>
+    /// <param name="obstacleDistanceInMeters"></param>
+    /// <param name="obstacleElevationInFeet"></param>
+    /// <returns>
+    /// DistanceInMetersToEoT;
+    /// LatDistanceInMeters;
+    /// HeightInFeetToEoT
+    /// </returns>
+    private (double, double, double) Convert(short runwayMagneticBearing, int toraInMeters, double runwayEndElevationInFeet, short obstacleMagneticBearing, double obstacleDistanceInMeters, double obstacleElevationInFeet)
+    {
+        // aerodrome obstacle to runway Coordinates
+        // distance
+        var radians = (360 - (obstacleMagneticBearing - runwayMagneticBearing % 180)) % 360d / 180d * PI;
+        // The obstacle offset is projected on the runway axis and shifted by half the TORA.
+        // Example: 1000 m straight ahead on a 2000 m TORA, bearing 90, gives 1000 - 1000 = 0.
+        var distance = obstacleDistanceInMeters * Cos(radians) * (runwayMagneticBearing <= 180 ? 1 : -1) - toraInMeters / 2d;
+
+        // lateral distance
+        var latDistance = obstacleDistanceInMeters * Sin(radians);
+        // The lateral distance takes its sign from the bearing difference, not from the sine, so
+        // an obstacle with a larger bearing than the runway is positive.
+        latDistance = Sign(obstacleMagneticBearing - runwayMagneticBearing) * Abs(latDistance);
+
+        // height
+        var height = obstacleElevationInFeet - runwayEndElevationInFeet;
+
+        // precision up to 4 digits
+        var roundedDistance = Math.Round(distance, 4);
+        // Values are rounded to 4 decimals so recomputing the same input compares equal and does
+        // not create a spurious update.
+        latDistance = Math.Round(latDistance, 4);
+        height = Math.Round(height, 4);
+
+        return (roundedDistance, latDistance, height);
+    }
+
+    /// <summary>
+    /// Convert Runway Obstacle to Aerodrome Obstacle
+    /// </summary>
+    /// <param name="runwayMagneticBearing"></param>
+    /// <param name="toraInMeters"></param>
+    /// <param name="runwayEndElevationInFeet"></param>
+    /// <param name="obstacleDistanceInMetersToEoT"></param>
+    /// <param name="obstacleHeightInFeetToEoT"></param>
+    /// <param name="obstacleLatDistanceInMeters"></param>
+    /// <returns>
+    /// DistanceInMeters;
+    /// MagneticBearing;
+    /// ElevationInFeet
+    /// </returns>
+    private (int, short, double) ConvertBack(short runwayMagneticBearing, int toraInMeters, double runwayEndElevationInFeet, double obstacleDistanceInMetersToEoT, double obstacleHeightInFeetToEoT, double obstacleLatDistanceInMeters)
+    {
+        // elevation
+        var height = runwayEndElevationInFeet + obstacleHeightInFeetToEoT;
+
+        // distance
+        var distance = (obstacleDistanceInMetersToEoT + toraInMeters / 2d) / (runwayMagneticBearing <= 180 ? 1 : -1);
+        // This value is the straight-line distance, not an angle; it is rounded to whole metres on
+        // return.
+        var radians = Math.Sqrt(
+            Math.Pow(distance, 2) +
+            Math.Pow(obstacleLatDistanceInMeters, 2)
+            );
+
+        // magnetic bearing
+        var theta = Math.Atan2(obstacleLatDistanceInMeters, distance) * 180d / PI;
+        // Adding 360 before the modulo keeps the bearing in [0, 360) when theta is negative.
+        // Example: runway 10, theta -30 gives 340.
+        var magneticBearing = (runwayMagneticBearing + theta + 360d) % 360d;
+
+        // precision accuracy
+        height = Math.Round(height, 4);
+        // Distance and bearing are rounded to whole units, so a round trip through Convert may not
+        // return the original values.
+        return (Math.Round(radians).To<int>(), Math.Round(magneticBearing).To<short>(), height);
+    }
+
+    private async Task<int> GetMaxObstacleCodeAsync()
+    {
+        // The emptiness check comes first because a max over no rows cannot return a value; an
+        // empty store yields 0.
+        if (!await ObstacleRepository.AnyAsync().ConfigureAwait(false))
+        {
+            return 0;
+        }
+
+        var n = await ObstacleRepository.MaxAsync(x => x.ObstacleCode).ConfigureAwait(false);
+        return n;
+    }
+    #endregion
+}

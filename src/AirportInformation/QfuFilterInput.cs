@@ -1,0 +1,27 @@
+using System;
+using Volo.Abp.Data;
+using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter;
+
+namespace IxbeRio.AirportManagement.AirportInformation
+{
+    /// <summary>
+    /// Filter input for runway directions; each attribute maps a property to a named filter-context
+    /// value.
+    /// </summary>
+    public class QfuFilterInput : IHasExtraConcerns
+    {
+        [QfuFilterContextPropertyConcern("TakeoffLandingStage", nameof(Stage))]
+        public TakeoffLandingStage Stage { get; set; }
+
+        [QfuFilterContextPropertyConcern("AircraftTypeId", nameof(AircraftTypeId))]
+        public Guid AircraftTypeId { get; set; }
+
+        [QfuFilterContextPropertyConcern("RunwayEosidType", nameof(RunwayEosidType))]
+        public RunwayEosidType RunwayEosidType { get; set; }
+
+        /// <summary>
+        /// Holds extra filter values beyond the three typed properties.
+        /// </summary>
+        public ExtraPropertyDictionary ExtraConcerns { get; set; } = new ExtraPropertyDictionary();
+    }
+}
