@@ -2,7 +2,6 @@ using System;
 using Volo.Abp.Data;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.MultiTenancy;
-using Volo.Abp.ObjectExtending;
 using IxbeRio.AirportManagement;
 using IxbeRio.EntitySnapshot.Anchoring;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Volo.Abp.Data;
 using Volo.Abp.Domain.Services;
 using IxbeRio.AirportManagement.Airbus.Caching;
-using IxbeRio.AirportManagement.Airbus.Dtos;
 using IxbeRio.AirportManagement.AirportInformation;
 
 namespace IxbeRio.AirportManagement.Airbus

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Volo.Abp.Domain.Services;
 using IxbeRio.AirportManagement.AirportInformation.Caching;
-using IxbeRio.AirportManagement.AirportInformation.Dtos;
 
 namespace IxbeRio.AirportManagement.AirportInformation
 {

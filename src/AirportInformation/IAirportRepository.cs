@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 using Volo.Abp.Domain.Repositories;
-using Volo.Abp.ObjectExtending;
 
 namespace IxbeRio.AirportManagement.AirportInformation
 {

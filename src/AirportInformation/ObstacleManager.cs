@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using IxbeRio.AirportManagement.AirportInformation.Caching;
@@ -7,7 +8,6 @@ using System;
 using static System.Math;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.Domain.Services;
-using Volo.Abp.ObjectExtending;
 using IxbeRio.ObjectsComparer;
 
 namespace IxbeRio.AirportManagement.AirportInformation;
@@ -169,6 +169,67 @@ public class ObstacleManager : DomainService, IObstacleManager
         await ObstacleSnapshotManager.UnAnchorLatestSnapshotAsync(newObstacle.Id, newObstacle.CreationTime).ConfigureAwait(false);
         return newObstacle;
     }
+
+    /// <summary>
+    /// The obstacles of the given QFUs that are linked to the aerodrome obstacle lose the link; the
+    /// obstacles themselves stay.
+    /// </summary>
+    public async Task UnlinkAsync(Guid aerodromeObstacleId, params Guid[] qfuIds)
+    {
+        var obstacles = await ObstacleRepository.GetListAsync(x => x.AerodromeObstacleId == aerodromeObstacleId && qfuIds.Contains(x.QfuId)).ConfigureAwait(false);
+        await UnlinkObstaclesAsync(obstacles).ConfigureAwait(false);
+    }
+
+    public async Task UnlinkAsync(params Guid[] aerodromeObstacleIds)
+    {
+        var obstacles = await ObstacleRepository.GetListAsync(x => x.AerodromeObstacleId != null && aerodromeObstacleIds.Contains(x.AerodromeObstacleId.Value)).ConfigureAwait(false);
+        await UnlinkObstaclesAsync(obstacles).ConfigureAwait(false);
+    }
+
+    /// <summary>
+    /// Reverse of LinkAsync: the aerodrome obstacle's distance, bearing and elevation come from the
+    /// obstacle and its QFU. An unlinked obstacle gets a new aerodrome obstacle of the QFU's airport.
+    /// </summary>
+    public async Task<AerodromeObstacle> LinkBackAsync(Guid obstacleId)
+    {
+        var obstacle = await ObstacleRepository.GetAsync(obstacleId).ConfigureAwait(false);
+        var qfu = await QfuRepository.GetAsync(obstacle.QfuId).ConfigureAwait(false);
+
+        var (distance, magneticBearing, elevation) = ConvertBack(qfu.MagneticBearing, qfu.ToraInMeters, qfu.RunwayEndElevationInFeet, obstacle.DistanceInMetersToEoT, obstacle.HeightInFeetToEoT, obstacle.LatDistanceInMeters);
+
+        if (obstacle.AerodromeObstacleId.HasValue)
+        {
+            var aerodromeObstacle = await AerodromeObstacleRepository.GetAsync(obstacle.AerodromeObstacleId.Value).ConfigureAwait(false);
+            aerodromeObstacle.DistanceInMeters = distance;
+            aerodromeObstacle.MagneticBearing = magneticBearing;
+            aerodromeObstacle.ElevationInFeet = elevation;
+
+            return await AerodromeObstacleRepository.UpdateAsync(aerodromeObstacle).ConfigureAwait(false);
+        }
+
+        var serialNumbers = (await AerodromeObstacleRepository.GetQueryableAsync().ConfigureAwait(false))
+            .Where(x => x.AirportId == qfu.AirportId)
+            .Select(x => (int?)x.SerialNumber);
+        var serialNumber = (await AsyncExecuter.MaxAsync(serialNumbers).ConfigureAwait(false) ?? 0) + 1;
+
+        var newAerodromeObstacle = new AerodromeObstacle(GuidGenerator.Create(), obstacle.ObstacleTypeId, qfu.AirportId!.Value, serialNumber, magneticBearing, distance, elevation, false);
+        newAerodromeObstacle = await AerodromeObstacleRepository.InsertAsync(newAerodromeObstacle).ConfigureAwait(false);
+
+        await ObstacleSnapshotManager.GetOrAddAsync(obstacle.Id).ConfigureAwait(false);
+        obstacle.AerodromeObstacleId = newAerodromeObstacle.Id;
+        obstacle = await ObstacleRepository.UpdateAsync(obstacle).ConfigureAwait(false);
+        await ObstacleSnapshotManager.UnAnchorLatestSnapshotAsync(obstacle.Id, obstacle.LastModificationTime!.Value).ConfigureAwait(false);
+
+        return newAerodromeObstacle;
+    }
+
+    public async Task LinkBackAsync(Guid[] obstacleIds)
+    {
+        foreach (var obstacleId in obstacleIds)
+        {
+            await LinkBackAsync(obstacleId).ConfigureAwait(false);
+        }
+    }
     #endregion
 
     #region Private
@@ -253,6 +314,17 @@ public class ObstacleManager : DomainService, IObstacleManager
         // Distance and bearing are rounded to whole units, so a round trip through Convert may not
         // return the original values.
         return (Math.Round(radians).To<int>(), Math.Round(magneticBearing).To<short>(), height);
+    }
+
+    private async Task UnlinkObstaclesAsync(List<Obstacle> obstacles)
+    {
+        foreach (var obstacle in obstacles)
+        {
+            await ObstacleSnapshotManager.GetOrAddAsync(obstacle.Id).ConfigureAwait(false);
+            obstacle.AerodromeObstacleId = null;
+            await ObstacleRepository.UpdateAsync(obstacle).ConfigureAwait(false);
+            await ObstacleSnapshotManager.UnAnchorLatestSnapshotAsync(obstacle.Id, obstacle.LastModificationTime!.Value).ConfigureAwait(false);
+        }
     }
 
     private async Task<int> GetMaxObstacleCodeAsync()

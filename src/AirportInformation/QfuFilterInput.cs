@@ -1,6 +1,7 @@
 using System;
 using Volo.Abp.Data;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter;
+using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Attributes;
 
 namespace IxbeRio.AirportManagement.AirportInformation
 {

@@ -10,7 +10,6 @@ using IxbeRio.AirportManagement.Localization;
 using IxbeRio.AirportManagement.AirportInformation.Managers;
 using System.Collections.Generic;
 using IxbeRio.AirportManagement.AirportInformation.Caching;
-using IxbeRio.AirportManagement.AirportInformation.Enums;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter;
 using Volo.Abp.Domain.Entities;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Context;

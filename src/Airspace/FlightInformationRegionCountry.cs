@@ -1,6 +1,5 @@
 using System;
 using Volo.Abp.Domain.Entities;
-using Volo.Abp.ObjectExtending;
 using Volo.Abp.Threading;
 using IxbeRio.AirportManagement.Airspace;
 

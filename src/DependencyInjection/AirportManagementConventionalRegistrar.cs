@@ -1,6 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter;
 using Volo.Abp;
 using Volo.Abp.DependencyInjection;
@@ -49,7 +50,7 @@ public class AirportManagementConventionalRegistrar : DefaultConventionalRegistr
 
         foreach (var exposedServiceType in exposedServiceTypes)
         {
-            var serviceDescriptor = CreateServiceDescriptor(type, exposedServiceType, exposedServiceTypes, lifeTime.Value);
+            var serviceDescriptor = CreateServiceDescriptor(type, null, exposedServiceType, exposedServiceTypes.Select(x => new ServiceIdentifier(x)).ToList(), lifeTime.Value);
 
             // ReplaceServices wins over TryRegister when both are set.
             if (dependencyAttribute != null && dependencyAttribute.ReplaceServices)

@@ -2,15 +2,12 @@ using System;
 using Volo.Abp.Caching;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Services;
-using Volo.Abp.EventBus;
 using Volo.Abp.MultiTenancy;
 using Volo.Abp.ObjectMapping;
-using Volo.Abp.Uow;
 using IxbeRio.AirportManagement.Airbus.Caching;
 using IxbeRio.AirportManagement.AirportInformation.Caching;
 using IxbeRio.EntitySnapshot;
 using IxbeRio.EntitySnapshot.Caching;
-using IxbeRio.EntitySnapshot.Helpers;
 using IxbeRio.EntitySnapshot.Manager;
 
 namespace IxbeRio.AirportManagement.Airbus.Managers

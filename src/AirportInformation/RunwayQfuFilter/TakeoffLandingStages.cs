@@ -11,4 +11,5 @@ public enum TakeoffLandingStages
     Takeoff = 1,
     Landing = 2,
     Both = Takeoff + Landing,
+    Identify = 4,
 }

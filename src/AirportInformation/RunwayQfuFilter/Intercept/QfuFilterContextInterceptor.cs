@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Attributes;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Context;
 using Volo.Abp;
 using Volo.Abp.Data;

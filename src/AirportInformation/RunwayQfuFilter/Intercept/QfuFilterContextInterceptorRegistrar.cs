@@ -3,7 +3,6 @@ using System.Reflection;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Context;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.DynamicProxy;
-using Volo.Abp.Timing;
 
 namespace IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Intercept;
 

@@ -1,0 +1,8 @@
+namespace IxbeRio.AirportManagement.Airbus;
+
+public enum GoAroundMethod
+{
+    Gradient,
+    DeltaHeight,
+    TargetAltitude
+}

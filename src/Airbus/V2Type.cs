@@ -1,0 +1,8 @@
+namespace IxbeRio.AirportManagement.Airbus;
+
+public enum V2Type
+{
+    Default,
+    Speed,
+    SpeedRatio
+}

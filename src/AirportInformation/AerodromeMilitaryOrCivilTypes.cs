@@ -1,0 +1,8 @@
+namespace IxbeRio.AirportManagement.AirportInformation;
+
+public enum AerodromeMilitaryOrCivilTypes
+{
+    Civil,
+    Military,
+    Joint
+}

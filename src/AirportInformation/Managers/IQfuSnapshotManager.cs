@@ -1,0 +1,9 @@
+using System;
+using IxbeRio.AirportManagement.AirportInformation.Caching;
+using IxbeRio.EntitySnapshot.Manager;
+
+namespace IxbeRio.AirportManagement.AirportInformation.Managers;
+
+public interface IQfuSnapshotManager : IAnchorEntitySnapshotManager<Qfu, Guid, QfuCacheItem>
+{
+}

@@ -1,0 +1,9 @@
+namespace IxbeRio.AirportManagement.AirportInformation;
+
+public enum QfuType
+{
+    Takeoff,
+    Landing,
+    Both,
+    DisplacedThreshold
+}

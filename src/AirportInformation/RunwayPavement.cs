@@ -1,0 +1,9 @@
+namespace IxbeRio.AirportManagement.AirportInformation;
+
+public enum RunwayPavement
+{
+    Asphalt,
+    Concrete,
+    Gravel,
+    Grass
+}

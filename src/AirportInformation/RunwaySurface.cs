@@ -1,0 +1,7 @@
+namespace IxbeRio.AirportManagement.AirportInformation;
+
+public enum RunwaySurface
+{
+    Paved,
+    Unpaved
+}

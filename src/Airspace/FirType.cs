@@ -1,0 +1,7 @@
+namespace IxbeRio.AirportManagement.Airspace;
+
+public enum FirType
+{
+    Fir,
+    Uir
+}

@@ -1,0 +1,7 @@
+namespace IxbeRio.AirportManagement.Bombardier;
+
+public enum BombardierFixedGrossLevelOffHeightFlag
+{
+    Hga,
+    Lga
+}
