@@ -14,7 +14,7 @@ namespace Volo.Abp.Auditing
         DateTime? LastModificationTime { get; set; }
     }
 
-    public interface IHasDeletionTime : Volo.Abp.Domain.Entities.ISoftDelete
+    public interface IHasDeletionTime : ISoftDelete
     {
         DateTime? DeletionTime { get; set; }
     }

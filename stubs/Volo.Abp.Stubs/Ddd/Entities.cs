@@ -63,11 +63,6 @@ public abstract class AggregateRoot<TKey> : Entity<TKey>, IAggregateRoot, IHasEx
     }
 }
 
-public interface ISoftDelete
-{
-    bool IsDeleted { get; set; }
-}
-
 public class EntityNotFoundException : AbpException
 {
     public Type? EntityType { get; }
