@@ -155,6 +155,7 @@ public class ObstacleManager : DomainService, IObstacleManager
             // geometric fields are copied onto the existing record.
             if (!ComparerFactory.IsEqual(newObstacle, existedObstacle))
             {
+                await ObstacleSnapshotManager.GetOrAddAsync(existedObstacle.Id).ConfigureAwait(false);
                 existedObstacle.DistanceInMetersToEoT = distance;
                 existedObstacle.LatDistanceInMeters = latDistance;
                 existedObstacle.HeightInFeetToEoT = height;
@@ -295,7 +296,7 @@ public class ObstacleManager : DomainService, IObstacleManager
         var height = runwayEndElevationInFeet + obstacleHeightInFeetToEoT;
 
         // distance
-        var distance = (obstacleDistanceInMetersToEoT + toraInMeters / 2d) / (runwayMagneticBearing <= 180 ? 1 : -1);
+        var distance = obstacleDistanceInMetersToEoT + toraInMeters / 2d;
         // This value is the straight-line distance, not an angle; it is rounded to whole metres on
         // return.
         var radians = Math.Sqrt(

@@ -76,7 +76,7 @@ namespace IxbeRio.AirportManagement.Airbus.Managers
                 entity.DecisionAltitudeInFeet,
                 entity.MinGaAccHeightInFeet,
                 entity.MaxGaKvSpeedRatio,
-                entity.MaxGaDistanceInMeters);
+                entity.MaxGaDistanceInMeters) { QfuCode = entity.QfuCode };
         }
     }
 }

@@ -27,7 +27,7 @@ public class BombardierQfuSnapshotManager : AnchorEntitySnapshotManagerBase<Bomb
     }
 
     /// <summary>
-    /// QfuCode is not passed here, so a snapshot built this way keeps its default of zero.
+    /// QfuCode, which the snapshot constructor does not take, is set by the initializer.
     /// </summary>
     protected override BombardierQfuSnapshot MapToSnapshot([NotNull] BombardierQfu entity)
     {
@@ -36,7 +36,7 @@ public class BombardierQfuSnapshotManager : AnchorEntitySnapshotManagerBase<Bomb
         return new BombardierQfuSnapshot(GuidGenerator.Create(), entity.RunwayId, entity.AirportId, entity.QfuId, entity.Id,
                 entity.FixedGrossLevelOffHeightFlag, entity.GrossLevelOffHeightInFeet,
                 entity.ApproachClimbGrossGradientInPercent,
-                entity.LandingClimbGrossGradientInPercent)
+                entity.LandingClimbGrossGradientInPercent) { QfuCode = entity.QfuCode }
             ;
     }
 }

@@ -3,7 +3,7 @@ using Volo.Abp;
 
 namespace IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Attributes;
 
-[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Interface)]
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Interface, AllowMultiple = true)]
 public class QfuFilterContextConstantConcernAttribute : Attribute
 {
     public string ConcernName { get; }
