@@ -37,7 +37,7 @@ public class AirportManagementEntityFrameworkCoreModule : AbpModule
             options.AddRepository<AuthorizedAirport, EfCoreAuthorizedAirportRepository>();
         });
 
-        // The join rows that WithDetailsAsync() and GetAsync(id) / FindAsync(...) load.
+        // The join rows that WithDetailsAsync() and GetAsync(id) and FindAsync(predicate) load.
         Configure<AbpEntityOptions>(options =>
         {
             options.Entity<QfuEosidSetting>(o => o.DefaultWithDetailsFunc = q => q.Include(x => x.AircraftTypes).Include(x => x.Qfus));

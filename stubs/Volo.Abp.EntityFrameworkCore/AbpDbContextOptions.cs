@@ -10,7 +10,6 @@ namespace Volo.Abp.EntityFrameworkCore;
 public class AbpDbContextOptions
 {
     private readonly List<Action<DbContextOptionsBuilder>> _defaultConfigureActions = new();
-    private readonly Dictionary<Type, List<Action<DbContextOptionsBuilder>>> _configureActions = new();
 
     /// <summary>
     /// Configures every DbContext (provider, connection, logging...).
@@ -20,21 +19,6 @@ public class AbpDbContextOptions
         _defaultConfigureActions.Add(configureAction);
     }
 
-    /// <summary>
-    /// Configures one DbContext type, after the actions given for all of them.
-    /// </summary>
-    public void Configure<TDbContext>(Action<DbContextOptionsBuilder> configureAction)
-        where TDbContext : DbContext
-    {
-        if (!_configureActions.TryGetValue(typeof(TDbContext), out var actions))
-        {
-            actions = new List<Action<DbContextOptionsBuilder>>();
-            _configureActions[typeof(TDbContext)] = actions;
-        }
-
-        actions.Add(configureAction);
-    }
-
     public DbContextOptions<TDbContext> BuildOptions<TDbContext>()
         where TDbContext : DbContext
     {
@@ -42,14 +26,6 @@ public class AbpDbContextOptions
         foreach (var action in _defaultConfigureActions)
         {
             action(builder);
-        }
-
-        if (_configureActions.TryGetValue(typeof(TDbContext), out var actions))
-        {
-            foreach (var action in actions)
-            {
-                action(builder);
-            }
         }
 
         if (!builder.IsConfigured)

@@ -108,12 +108,6 @@ public class EfCoreRepository<TDbContext, TEntity> : IRepository<TEntity>
         return await query.Where(predicate).SingleOrDefaultAsync(cancellationToken).ConfigureAwait(false);
     }
 
-    public virtual async Task<TEntity> GetAsync(Expression<Func<TEntity, bool>> predicate, bool includeDetails = true, CancellationToken cancellationToken = default)
-    {
-        return await FindAsync(predicate, includeDetails, cancellationToken).ConfigureAwait(false)
-               ?? throw new EntityNotFoundException(typeof(TEntity));
-    }
-
     public virtual async Task<List<TEntity>> GetListAsync(Expression<Func<TEntity, bool>> predicate, bool includeDetails = false, CancellationToken cancellationToken = default)
     {
         var query = await GetQueryableAsync(includeDetails).ConfigureAwait(false);
@@ -246,14 +240,9 @@ public class EfCoreRepository<TDbContext, TEntity, TKey> : EfCoreRepository<TDbC
 
     public virtual async Task<TEntity> GetAsync(TKey id, bool includeDetails = true, CancellationToken cancellationToken = default)
     {
-        return await FindAsync(id, includeDetails, cancellationToken).ConfigureAwait(false)
-               ?? throw new EntityNotFoundException(typeof(TEntity), id);
-    }
-
-    public virtual async Task<TEntity?> FindAsync(TKey id, bool includeDetails = true, CancellationToken cancellationToken = default)
-    {
         var query = await GetQueryableAsync(includeDetails).ConfigureAwait(false);
-        return await query.Where(EqualsId(id)).FirstOrDefaultAsync(cancellationToken).ConfigureAwait(false);
+        return await query.Where(EqualsId(id)).FirstOrDefaultAsync(cancellationToken).ConfigureAwait(false)
+               ?? throw new EntityNotFoundException(typeof(TEntity), id);
     }
 
     /// <summary>
