@@ -24,6 +24,7 @@ public class AirportRunwayQfuTests : AirportManagementTestBase
         Assert.Equal(144, seeded.Count);
         Assert.Equal(new[] { "01", "19", "01L", "19R", "01R", "19L", "01C", "19C" }, seeded.Take(8).Select(x => x.Designation));
         Assert.Equal(Enumerable.Range(1, 144), seeded.Select(x => x.QfuRefCode));
+        Assert.Equal(new[] { "18", "36", "18L", "36R", "18R", "36L", "18C", "36C" }, seeded.TakeLast(8).Select(x => x.Designation));
 
         await Get<IDataSeeder>().SeedAsync(new DataSeedContext(Guid.NewGuid()));
         Assert.Equal(144, (await references.GetQueryableAsync()).Count());

@@ -4,7 +4,6 @@ using System.Linq;
 using IxbeRio.AirportManagement.AirportInformation;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter;
 using IxbeRio.ObjectsComparer;
-using IxbeRio.RunwayUtils;
 using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp;
 using Xunit;
@@ -53,16 +52,6 @@ public class DomainModuleTests : IDisposable
 
         var qfu = NewQfu(Guid.NewGuid());
         Assert.True(comparer.IsEqual(qfu, NewQfu(Guid.NewGuid())));
-    }
-
-    [Theory]
-    [InlineData("01", "19")]
-    [InlineData("18", "36")]
-    [InlineData("09L", "27R")]
-    [InlineData("36C", "18C")]
-    public void Opposite_runway_identifier(string identifier, string opposite)
-    {
-        Assert.Equal(opposite, identifier.GetOppositeRunwayIdentifier());
     }
 
     private static Airport NewAirport(string name) => new(Guid.NewGuid(), name, "ZZZZ", "ZZZ", 100,
