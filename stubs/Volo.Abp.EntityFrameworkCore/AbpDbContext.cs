@@ -98,8 +98,8 @@ public abstract class AbpDbContext<TDbContext> : DbContext
 
     /// <summary>
     /// Creation time and stamp of added entities; modification time (unless already set in this
-    /// change) and a checked, renewed stamp for modified ones; soft delete instead of removal for
-    /// ISoftDelete entities.
+    /// change) and a checked, renewed stamp for modified ones. The repository has already turned
+    /// the removal of an ISoftDelete entity into such an update.
     /// </summary>
     protected virtual void ApplyAbpConcepts()
     {
@@ -120,14 +120,6 @@ public abstract class AbpDbContext<TDbContext> : DbContext
                     // The stamp the entity carries (the one read, or the one a caller put back with
                     // SetConcurrencyStampIfNotNull) must still be the row's.
                     AbpEntityAuditing.RenewConcurrencyStamp(entry);
-
-                    break;
-                case EntityState.Deleted:
-                    if (AbpEntityAuditing.IsSoftDelete(entry.Entity.GetType()))
-                    {
-                        AbpEntityAuditing.SoftDelete(entry);
-                        AbpEntityAuditing.RenewConcurrencyStamp(entry);
-                    }
 
                     break;
             }

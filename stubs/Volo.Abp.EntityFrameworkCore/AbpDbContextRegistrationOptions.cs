@@ -71,7 +71,6 @@ namespace Volo.Abp.EntityFrameworkCore
 
             services.AddOptions();
             services.TryAddTransient(sp => sp.GetRequiredService<IOptions<AbpDbContextOptions>>().Value.BuildOptions<TDbContext>());
-            services.TryAddTransient<DbContextOptions>(sp => sp.GetRequiredService<DbContextOptions<TDbContext>>());
             services.TryAddScoped<TDbContext>();
             services.TryAddTransient<IDbContextProvider<TDbContext>, DefaultDbContextProvider<TDbContext>>();
 
@@ -85,14 +84,6 @@ namespace Volo.Abp.EntityFrameworkCore
                          (options.IncludeAllEntitiesForDefaultRepositories || typeof(IAggregateRoot).IsAssignableFrom(entityType)))
                 {
                     RegisterDefaultRepository(services, typeof(TDbContext), entityType);
-                }
-            }
-
-            foreach (var (entityType, repositoryType) in options.CustomRepositories)
-            {
-                if (!GetEntityTypes(typeof(TDbContext)).Contains(entityType))
-                {
-                    RegisterCustomRepository(services, entityType, repositoryType);
                 }
             }
 

@@ -1,7 +1,7 @@
 // Stands in for the ABP package Volo.Abp.EntityFrameworkCore, which NuGet does not serve here.
 // Own code written from the module's callers: the default repository on a DbContext. There is no
-// unit of work: every write is saved before the call returns (whatever autoSave says), and the
-// audit properties are set in the call itself.
+// unit of work: every write is saved before the call returns (whatever autoSave says), so the
+// audit properties are set in the call itself (on update and delete here, on insert by the save).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,11 +24,9 @@ public class EfCoreRepository<TDbContext, TEntity> : IRepository<TEntity>
     where TEntity : class, IEntity
 {
     private readonly IDbContextProvider<TDbContext> _dbContextProvider;
-    private IAbpLazyServiceProvider? _fallbackLazyServiceProvider;
 
     /// <summary>
-    /// Set by property injection; when the container does not inject properties, the services
-    /// come from the DbContext provider's service provider.
+    /// Set by property injection.
     /// </summary>
     public IAbpLazyServiceProvider LazyServiceProvider { get; set; } = default!;
 
@@ -37,27 +35,7 @@ public class EfCoreRepository<TDbContext, TEntity> : IRepository<TEntity>
         _dbContextProvider = dbContextProvider;
     }
 
-    protected IAbpLazyServiceProvider Services
-    {
-        get
-        {
-            if (LazyServiceProvider != null)
-            {
-                return LazyServiceProvider;
-            }
-
-            if (_fallbackLazyServiceProvider == null)
-            {
-                var serviceProvider = (_dbContextProvider as IServiceProviderAccessor)?.ServiceProvider
-                    ?? throw new AbpException($"{GetType().FullName} has no service provider: resolve it from the container.");
-                _fallbackLazyServiceProvider = new AbpLazyServiceProvider(serviceProvider);
-            }
-
-            return _fallbackLazyServiceProvider;
-        }
-    }
-
-    public IAsyncQueryableExecuter AsyncExecuter => Services.LazyGetService<IAsyncQueryableExecuter>(new EfCoreAsyncQueryableExecuter());
+    public IAsyncQueryableExecuter AsyncExecuter => LazyServiceProvider.LazyGetRequiredService<IAsyncQueryableExecuter>();
 
     protected virtual Task<TDbContext> GetDbContextAsync() => _dbContextProvider.GetDbContextAsync();
 
@@ -93,7 +71,7 @@ public class EfCoreRepository<TDbContext, TEntity> : IRepository<TEntity>
     /// </summary>
     protected virtual IQueryable<TEntity> IncludeDetails(IQueryable<TEntity> query)
     {
-        var options = Services.LazyGetService<IOptions<AbpEntityOptions>>()?.Value.GetOrNull<TEntity>();
+        var options = LazyServiceProvider.LazyGetRequiredService<IOptions<AbpEntityOptions>>().Value.GetOrNull<TEntity>();
         return options?.DefaultWithDetailsFunc != null ? options.DefaultWithDetailsFunc(query) : query;
     }
 
@@ -117,7 +95,6 @@ public class EfCoreRepository<TDbContext, TEntity> : IRepository<TEntity>
     public virtual async Task<TEntity> InsertAsync(TEntity entity, bool autoSave = false, CancellationToken cancellationToken = default)
     {
         var dbContext = await GetDbContextAsync().ConfigureAwait(false);
-        AbpEntityAuditing.SetCreationProperties(entity);
         var entry = await dbContext.Set<TEntity>().AddAsync(entity, cancellationToken).ConfigureAwait(false);
         await SaveAsync(dbContext, cancellationToken).ConfigureAwait(false);
         return entry.Entity;
@@ -126,13 +103,7 @@ public class EfCoreRepository<TDbContext, TEntity> : IRepository<TEntity>
     public virtual async Task InsertManyAsync(IEnumerable<TEntity> entities, bool autoSave = false, CancellationToken cancellationToken = default)
     {
         var dbContext = await GetDbContextAsync().ConfigureAwait(false);
-        var list = entities.ToList();
-        foreach (var entity in list)
-        {
-            AbpEntityAuditing.SetCreationProperties(entity);
-        }
-
-        await dbContext.Set<TEntity>().AddRangeAsync(list, cancellationToken).ConfigureAwait(false);
+        await dbContext.Set<TEntity>().AddRangeAsync(entities, cancellationToken).ConfigureAwait(false);
         await SaveAsync(dbContext, cancellationToken).ConfigureAwait(false);
     }
 

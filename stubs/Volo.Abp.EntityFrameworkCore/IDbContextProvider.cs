@@ -5,7 +5,6 @@ using System;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
-using Volo.Abp.DependencyInjection;
 
 namespace Volo.Abp.EntityFrameworkCore;
 
@@ -15,10 +14,10 @@ public interface IDbContextProvider<TDbContext>
     Task<TDbContext> GetDbContextAsync();
 }
 
-public class DefaultDbContextProvider<TDbContext> : IDbContextProvider<TDbContext>, IServiceProviderAccessor
+public class DefaultDbContextProvider<TDbContext> : IDbContextProvider<TDbContext>
     where TDbContext : DbContext
 {
-    public IServiceProvider ServiceProvider { get; }
+    private IServiceProvider ServiceProvider { get; }
 
     public DefaultDbContextProvider(IServiceProvider serviceProvider)
     {
