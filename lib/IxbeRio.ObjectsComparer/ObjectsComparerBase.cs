@@ -6,7 +6,7 @@ using ObjectsComparer;
 
 namespace IxbeRio.ObjectsComparer;
 
-public abstract class ObjectsComparerBase<T> : IObjectsComparer
+public abstract class ObjectsComparerBase<T>
 {
     private readonly Lazy<Comparer<T>> _comparer;
 
@@ -18,11 +18,7 @@ public abstract class ObjectsComparerBase<T> : IObjectsComparer
     /// <summary>The comparer built once, on first use, by <see cref="InitializeComparer"/>.</summary>
     public Comparer<T> Comparer => _comparer.Value;
 
-    public Type ObjectType => typeof(T);
-
     public bool IsEqual(T x, T y) => Comparer.Compare(x, y);
-
-    bool IObjectsComparer.IsEqual(object x, object y) => IsEqual((T)x, (T)y);
 
     protected abstract Comparer<T> InitializeComparer();
 }

@@ -17,7 +17,7 @@ public class ObjectsComparerFactory : IObjectsComparerFactory
 
     public bool IsEqual<T>(T x, T y)
     {
-        var registered = _serviceProvider.GetService(typeof(ObjectsComparerBase<>).MakeGenericType(typeof(T))) as IObjectsComparer;
+        var registered = (ObjectsComparerBase<T>)_serviceProvider.GetService(typeof(ObjectsComparerBase<T>));
         return registered?.IsEqual(x, y) ?? new Comparer<T>().Compare(x, y);
     }
 }

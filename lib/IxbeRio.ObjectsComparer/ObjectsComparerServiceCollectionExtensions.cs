@@ -11,7 +11,7 @@ public static class ObjectsComparerServiceCollectionExtensions
 {
     /// <summary>
     /// Registers every non-abstract ObjectsComparerBase&lt;T&gt; subclass in TModule's assembly as a
-    /// singleton, both as itself and as ObjectsComparerBase&lt;T&gt;.
+    /// singleton, as ObjectsComparerBase&lt;T&gt;.
     /// </summary>
     public static IServiceCollection AddObjectsComparer<TModule>(this IServiceCollection services)
     {
@@ -23,8 +23,7 @@ public static class ObjectsComparerServiceCollectionExtensions
                 continue;
             }
 
-            services.AddSingleton(type);
-            services.AddSingleton(baseType, provider => provider.GetRequiredService(type));
+            services.AddSingleton(baseType, type);
         }
 
         return services;
