@@ -131,4 +131,25 @@ public class ObstacleTests : AirportManagementTestBase
         Assert.Equal(((short)90, 500, 1825d), (stored.MagneticBearing, stored.DistanceInMeters, stored.ElevationInFeet));
         Assert.Equal(1, (await Get<IRepository<AerodromeObstacle, Guid>>().GetQueryableAsync()).Count());
     }
+
+    [Fact]
+    public async Task Link_and_LinkBack_on_a_runway_at_360_and_180_with_an_obstacle_east_of_north()
+    {
+        var airport = await CreateAirportAsync();
+        var runway = await CreateRunwayAsync(airport.Id, "36/18", 360);
+        var q36 = await CreateQfuAsync(runway.Id, "36", 360, tora: 3200);
+        var q18 = await CreateQfuAsync(runway.Id, "18", 180, tora: 3200);
+        // 1000 m at bearing 10: 984.8078 m along the axis and 173.6482 m to the right of QFU 36,
+        // which is 1600 m, half its TORA, short of its end; behind QFU 18 and to its left.
+        var aerodromeObstacle = await CreateAerodromeObstacleAsync(airport.Id, 10);
+
+        var linked = await Manager.LinkAsync(q36.Id, aerodromeObstacle.Id);
+        Assert.Equal((-615.1922, 173.6482, 100d), Geometry(linked));
+        Assert.Equal((-2584.8078, -173.6482, 100d), Geometry(await Manager.LinkAsync(q18.Id, aerodromeObstacle.Id)));
+
+        await Manager.LinkBackAsync(linked.Id);
+
+        var stored = await ReadAsync<AerodromeObstacle>(aerodromeObstacle.Id);
+        Assert.Equal(((short)10, 1000, 1725d), (stored.MagneticBearing, stored.DistanceInMeters, stored.ElevationInFeet));
+    }
 }

@@ -255,13 +255,13 @@ public class ObstacleManager : DomainService, IObstacleManager
         var radians = (360 - (obstacleMagneticBearing - runwayMagneticBearing % 180)) % 360d / 180d * PI;
         // The obstacle offset is projected on the runway axis and shifted by half the TORA.
         // Example: 1000 m straight ahead on a 2000 m TORA, bearing 90, gives 1000 - 1000 = 0.
-        var distance = obstacleDistanceInMeters * Cos(radians) * (runwayMagneticBearing <= 180 ? 1 : -1) - toraInMeters / 2d;
+        var distance = obstacleDistanceInMeters * Cos(radians) * (runwayMagneticBearing % 360 < 180 ? 1 : -1) - toraInMeters / 2d;
 
         // lateral distance
         var latDistance = obstacleDistanceInMeters * Sin(radians);
-        // The lateral distance takes its sign from the bearing difference, not from the sine, so
-        // an obstacle with a larger bearing than the runway is positive.
-        latDistance = Sign(obstacleMagneticBearing - runwayMagneticBearing) * Abs(latDistance);
+        // The lateral distance takes its sign from the bearing difference brought into [-180, 180),
+        // not from the sine, so an obstacle clockwise of the runway is positive, across north too.
+        latDistance = Sign((obstacleMagneticBearing - runwayMagneticBearing + 540) % 360 - 180) * Abs(latDistance);
 
         // height
         var height = obstacleElevationInFeet - runwayEndElevationInFeet;

@@ -20,7 +20,7 @@ using Volo.Abp.MultiTenancy;
 namespace IxbeRio.EntitySnapshot.Manager;
 
 /// <summary>
-/// Snapshot reads for one entity type (DESIGN.md, "Snapshot semantics"). A snapshot covers
+/// Snapshot reads for one entity type. A snapshot covers
 /// [AnchorTime, UnAnchorTime); UnAnchorTime null marks the open, current version. Before any read,
 /// each live entity the read concerns gets an open snapshot if it has none. Current single items
 /// are cached by id; reads at a time come from the snapshots and never use the cache.
