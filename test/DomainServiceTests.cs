@@ -141,7 +141,7 @@ public class DomainServiceTests : AirportManagementTestBase
     }
 
     [Fact]
-    public async Task FlightInformationRegion_create_and_update()
+    public async Task FlightInformationRegion_create_and_update_and_update_of_an_unknown_id_is_not_found()
     {
         var manager = Get<FlightInformationRegionManager>();
         var region = await manager.CreateAsync("ZPKM", FirType.Fir, "Kunming");
@@ -150,6 +150,7 @@ public class DomainServiceTests : AirportManagementTestBase
 
         var stored = await ReadAsync<FlightInformationRegion>(region.Id);
         Assert.Equal(("ZPPP", FirType.Uir, "Kunming UIR"), (stored.IcaoIdentifier, stored.Type, stored.Name));
+        await Assert.ThrowsAsync<EntityNotFoundException>(() => manager.UpdateAsync(Guid.NewGuid(), "ZPPP", FirType.Fir, "Kunming"));
     }
 
     [Fact]

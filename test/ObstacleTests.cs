@@ -63,6 +63,8 @@ public class ObstacleTests : AirportManagementTestBase
         var aerodromeObstacle = await CreateAerodromeObstacleAsync(airport.Id);
 
         var linked = await Manager.LinkAsync(q09.Id, aerodromeObstacle.Id);
+        // The link opens the obstacle's first snapshot itself, as CreateAsync does.
+        Assert.Single(await Get<IRepository<ObstacleSnapshot, Guid>>().GetListAsync(x => x.ObstacleId == linked.Id && x.UnAnchorTime == null));
         Assert.Equal((0d, 0d, 100d), Geometry(linked));
         Assert.Equal((aerodromeObstacle.Id, q09.QfuCode, q09.RunwayId, airport.Id), (linked.AerodromeObstacleId!.Value, linked.QfuCode, linked.RunwayId, linked.AirportId!.Value));
         Assert.Equal((-2000d, 0d, 100d), Geometry(await Manager.LinkAsync(q27.Id, aerodromeObstacle.Id)));

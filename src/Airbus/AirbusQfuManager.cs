@@ -230,13 +230,13 @@ namespace IxbeRio.AirportManagement.Airbus
 
         public async Task DeleteByQfuIdAsync(Guid qfuId)
         {
-            // A missing QfuId is a no-op, not an error. Unlike DeleteAsync, this delete does not
-            // pass autoSave, yet the next line reads DeletionTime as if it were already set.
+            // A missing QfuId is a no-op, not an error. As in DeleteAsync, the delete is saved
+            // immediately so DeletionTime is set when the snapshot is unanchored.
             var airbusQfu = await AirbusQfuRepository.FindAsync(e => e.QfuId == qfuId).ConfigureAwait(false);
             if (airbusQfu == null)
                 return;
             await AirbusQfuSnapshotManager.GetOrAddAsync(airbusQfu.Id).ConfigureAwait(false);
-            await AirbusQfuRepository.DeleteAsync(airbusQfu).ConfigureAwait(false);
+            await AirbusQfuRepository.DeleteAsync(airbusQfu,true).ConfigureAwait(false);
             await AirbusQfuSnapshotManager.UnAnchorLatestSnapshotAsync(airbusQfu.Id,airbusQfu.DeletionTime!.Value).ConfigureAwait(false);
         }
 

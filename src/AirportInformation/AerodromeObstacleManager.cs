@@ -36,12 +36,14 @@ public class AerodromeObstacleManager : DomainService
         Guid id,
         Guid? obstacleTypeId, int serialNumber, short magneticBearing, int distanceInMeters, double elevationInFeet, bool lighted)
     {
+        // The bearing keeps the constructor's 0 to 360 range.
+        if (magneticBearing is < 0 or > 360)
+            throw new ArgumentOutOfRangeException(nameof(magneticBearing), magneticBearing, "The value of 'magneticBearing' must be between 0 and 360");
         // GetAsync throws when no obstacle has this id.
         var aerodromeObstacle = await _aerodromeObstacleRepository.GetAsync(id).ConfigureAwait(false);
 
         aerodromeObstacle.ObstacleTypeId = obstacleTypeId;
         aerodromeObstacle.SerialNumber = serialNumber;
-        // The 0 to 360 bearing range is checked only in the constructor, not on this update.
         aerodromeObstacle.MagneticBearing = magneticBearing;
         aerodromeObstacle.DistanceInMeters = distanceInMeters;
         aerodromeObstacle.ElevationInFeet = elevationInFeet;

@@ -148,10 +148,10 @@ public class ObstacleManager : DomainService, IObstacleManager
 
         var existedObstacle = await ObstacleRepository.FirstOrDefaultAsync(x => x.QfuId == qfuId && x.AerodromeObstacleId == aerodromeObstacleId).ConfigureAwait(false);
 
-        var newObstacle = new Obstacle(GuidGenerator.Create(), qfuId, qfu.RunwayId, qfu.AirportId, aerodromeObstacleId, aerodromeObstacle.ObstacleTypeId, obstacleCode, qfu.QfuCode, distance, height, latDistance);
+        var newObstacle = new Obstacle(GuidGenerator.Create(), qfuId, qfu.RunwayId, qfu.AirportId, aerodromeObstacleId, aerodromeObstacle.ObstacleTypeId, existedObstacle?.ObstacleCode ?? obstacleCode, qfu.QfuCode, distance, height, latDistance);
         if (existedObstacle is not null)
         {
-            // The comparison includes the freshly allocated code and id, while only the three
+            // The comparison carries the stored code and ignores the id, while only the three
             // geometric fields are copied onto the existing record.
             if (!ComparerFactory.IsEqual(newObstacle, existedObstacle))
             {
@@ -167,7 +167,7 @@ public class ObstacleManager : DomainService, IObstacleManager
         }
 
         newObstacle = await ObstacleRepository.InsertAsync(newObstacle).ConfigureAwait(false);
-        await ObstacleSnapshotManager.UnAnchorLatestSnapshotAsync(newObstacle.Id, newObstacle.CreationTime).ConfigureAwait(false);
+        await ObstacleSnapshotManager.GetOrAddAsync(newObstacle.Id, newObstacle.CreationTime).ConfigureAwait(false);
         return newObstacle;
     }
 

@@ -214,7 +214,7 @@ namespace IxbeRio.AirportManagement.AirportInformation
                     await QfuSnapshotManager.GetOrAddAsync(qfu.Id).ConfigureAwait(false);
                 }
 
-                await QfuRepository.DeleteManyAsync(qfus)
+                await QfuRepository.DeleteManyAsync(qfus, autoSave: true)
                     .ConfigureAwait(false);
 
                 foreach (var qfu in qfus)

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Volo.Abp;
 using Volo.Abp.Data;
+using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Services;
 using IxbeRio.AirportManagement.Airspace;
 
@@ -34,12 +35,12 @@ public class FlightInformationRegionManager : DomainService
         string icaoIdentifier, FirType type, string name, string? concurrencyStamp = null
     )
     {
-        // Loaded through a queryable rather than GetAsync, so a missing id yields null instead of
-        // a not-found exception.
+        // Loaded through a queryable rather than GetAsync; a missing id throws a not-found exception.
         var queryable = (await _flightInformationRegionRepository.GetQueryableAsync().ConfigureAwait(false))
             .Where(x => x.Id == id);
 
-        var flightInformationRegion = await AsyncExecuter.FirstOrDefaultAsync(queryable).ConfigureAwait(false);
+        var flightInformationRegion = await AsyncExecuter.FirstOrDefaultAsync(queryable).ConfigureAwait(false)
+            ?? throw new EntityNotFoundException(typeof(FlightInformationRegion), id);
 
         // These assignments bypass the constructor checks, so the length limits are not enforced
         // on update.

@@ -137,9 +137,9 @@ namespace IxbeRio.AirportManagement.Bombardier
                     await BombardierQfuSnapshotManager.GetOrAddAsync(bombardierQfu.Id);
                 }
 
-                // DeleteManyAsync is called without autoSave here, yet DeletionTime is read right
-                // after; every snapshot is taken before any delete so none of them is missed.
-                await BombardierQfuRepository.DeleteManyAsync(bombardierQfus);
+                // DeleteManyAsync saves at once, so DeletionTime can be read right after; every
+                // snapshot is taken before any delete so none of them is missed.
+                await BombardierQfuRepository.DeleteManyAsync(bombardierQfus, autoSave: true);
 
                 foreach (var bombardierQfu in bombardierQfus)
                 {
