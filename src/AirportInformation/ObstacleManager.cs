@@ -293,13 +293,12 @@ public class ObstacleManager : DomainService, IObstacleManager
     private (int, short, double) ConvertBack(short runwayMagneticBearing, int toraInMeters, double runwayEndElevationInFeet, double obstacleDistanceInMetersToEoT, double obstacleHeightInFeetToEoT, double obstacleLatDistanceInMeters)
     {
         // elevation
-        var height = runwayEndElevationInFeet + obstacleHeightInFeetToEoT;
+        var elevation = runwayEndElevationInFeet + obstacleHeightInFeetToEoT;
 
         // distance
         var distance = obstacleDistanceInMetersToEoT + toraInMeters / 2d;
-        // This value is the straight-line distance, not an angle; it is rounded to whole metres on
-        // return.
-        var radians = Math.Sqrt(
+        // Rounded to whole metres on return.
+        var directDistance = Math.Sqrt(
             Math.Pow(distance, 2) +
             Math.Pow(obstacleLatDistanceInMeters, 2)
             );
@@ -311,10 +310,10 @@ public class ObstacleManager : DomainService, IObstacleManager
         var magneticBearing = (runwayMagneticBearing + theta + 360d) % 360d;
 
         // precision accuracy
-        height = Math.Round(height, 4);
+        elevation = Math.Round(elevation, 4);
         // Distance and bearing are rounded to whole units, so a round trip through Convert may not
         // return the original values.
-        return (Math.Round(radians).To<int>(), Math.Round(magneticBearing).To<short>(), height);
+        return (Math.Round(directDistance).To<int>(), Math.Round(magneticBearing).To<short>(), elevation);
     }
 
     private async Task UnlinkObstaclesAsync(List<Obstacle> obstacles)

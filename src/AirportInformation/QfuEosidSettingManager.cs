@@ -99,18 +99,18 @@ namespace IxbeRio.AirportManagement.AirportInformation
             var qfuQuery = (await _qfuRepository.GetQueryableAsync().ConfigureAwait(false))
                 .Where(x => qfuIds.Contains(x.Id))
                 .Select(x => x.Id);
-            var qfuIdsInputed = await AsyncExecuter.ToListAsync(qfuQuery).ConfigureAwait(false);
+            var existingQfuIds = await AsyncExecuter.ToListAsync(qfuQuery).ConfigureAwait(false);
             // If none of the given ids exist, the current QFU links are left unchanged rather than
             // cleared.
-            if (!qfuIdsInputed.Any())
+            if (!existingQfuIds.Any())
             {
                 return;
             }
 
             // Stale links are removed first, then every given id is added, which relies on the add
             // to ignore ids already linked.
-            qfuEosidSetting.RemoveAllQfusExceptGivenIds(qfuIdsInputed);
-            foreach (var qfuId in qfuIdsInputed)
+            qfuEosidSetting.RemoveAllQfusExceptGivenIds(existingQfuIds);
+            foreach (var qfuId in existingQfuIds)
             {
                 qfuEosidSetting.AddQfu(qfuId);
             }

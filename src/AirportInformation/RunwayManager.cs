@@ -54,9 +54,9 @@ public class RunwayManager : DomainService, IRunwayManager
 
         // Runway codes are global across all airports rather than per airport. An empty table
         // yields code 1.
-        var maxRunwayCode = (await GetMaxRunwayCodeAsync().ConfigureAwait(false)) + 1;
+        var runwayCode = (await GetMaxRunwayCodeAsync().ConfigureAwait(false)) + 1;
 
-        var runway = new Runway(GuidGenerator.Create(), airportId, runwayIdentification, widthInMeters, lengthInMeters, strength, magneticBearing, runwayPavement, maxRunwayCode, airport.AirportCode, stabilizedShoulderInMeters);
+        var runway = new Runway(GuidGenerator.Create(), airportId, runwayIdentification, widthInMeters, lengthInMeters, strength, magneticBearing, runwayPavement, runwayCode, airport.AirportCode, stabilizedShoulderInMeters);
 
         await RunwayRepository.InsertAsync(runway).ConfigureAwait(false);
 

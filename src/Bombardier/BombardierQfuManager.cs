@@ -94,31 +94,31 @@ namespace IxbeRio.AirportManagement.Bombardier
 
         public async Task DeleteAsync(Guid id)
         {
-            var qualifiedDatum = await BombardierQfuRepository.GetAsync(id);
+            var bombardierQfu = await BombardierQfuRepository.GetAsync(id);
             // The snapshot is taken before the delete so the last state is kept for queries with
             // an earlier retrieveTime.
             await BombardierQfuSnapshotManager.GetOrAddAsync(id);
-            await BombardierQfuRepository.DeleteAsync(qualifiedDatum, autoSave: true);
+            await BombardierQfuRepository.DeleteAsync(bombardierQfu, autoSave: true);
             // DeletionTime is only filled once the delete is saved with autoSave, so this has to
             // run after the delete; the history then shows the record as valid up to that time.
-            await BombardierQfuSnapshotManager.UnAnchorLatestSnapshotAsync(id, qualifiedDatum.DeletionTime!.Value);
+            await BombardierQfuSnapshotManager.UnAnchorLatestSnapshotAsync(id, bombardierQfu.DeletionTime!.Value);
         }
 
 
         public async Task DeleteByQfuIdAsync(Guid qfuId)
         {
             // A missing setting is not an error here, so callers can run this for any QFU.
-            var qualifiedDatum = await BombardierQfuRepository.FindAsync(e => e.QfuId == qfuId);
-            if (qualifiedDatum == null)
+            var bombardierQfu = await BombardierQfuRepository.FindAsync(e => e.QfuId == qfuId);
+            if (bombardierQfu == null)
             {
                 return;
             }
 
-            await BombardierQfuSnapshotManager.GetOrAddAsync(qualifiedDatum.Id);
+            await BombardierQfuSnapshotManager.GetOrAddAsync(bombardierQfu.Id);
 
-            await BombardierQfuRepository.DeleteAsync(qualifiedDatum, autoSave: true);
+            await BombardierQfuRepository.DeleteAsync(bombardierQfu, autoSave: true);
 
-            await BombardierQfuSnapshotManager.UnAnchorLatestSnapshotAsync(qualifiedDatum.Id, qualifiedDatum.DeletionTime!.Value);
+            await BombardierQfuSnapshotManager.UnAnchorLatestSnapshotAsync(bombardierQfu.Id, bombardierQfu.DeletionTime!.Value);
         }
 
 
@@ -263,10 +263,10 @@ namespace IxbeRio.AirportManagement.Bombardier
             foreach (var runwayId in runwayIds)
             {
                 var bombardierQfus = await BombardierQfuSnapshotManager.GetListAsync(x => x.RunwayId == runwayId, retrieveTime);
-                foreach (BombardierQfuCacheItem qfu in bombardierQfus)
+                foreach (var bombardierQfu in bombardierQfus)
                 {
                     // Keyed by QfuId; if two snapshots share a QfuId, the last one read wins.
-                    bombardierQfuMap[qfu.QfuId] = qfu;
+                    bombardierQfuMap[bombardierQfu.QfuId] = bombardierQfu;
                 }
             }
 
@@ -296,9 +296,9 @@ namespace IxbeRio.AirportManagement.Bombardier
             foreach (var runwayId in runwayIds)
             {
                 var bombardierQfus = await BombardierQfuSnapshotManager.GetListAsync(x => x.RunwayId == runwayId, retrieveTime);
-                foreach (BombardierQfuCacheItem qfu in bombardierQfus)
+                foreach (var bombardierQfu in bombardierQfus)
                 {
-                    bombardierQfuMap[qfu.QfuId] = qfu;
+                    bombardierQfuMap[bombardierQfu.QfuId] = bombardierQfu;
                 }
             }
 

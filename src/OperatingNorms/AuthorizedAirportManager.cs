@@ -90,9 +90,9 @@ public class AuthorizedAirportManager : DomainService
         // stored {A,B} with input {B,C} leaves {B,C}.
         authorizedAirport.RemoveAllAircraftTypesExceptGivenIds(aircraftTypeIds);
 
-        foreach (var newTagName in aircraftTypeIds)
+        foreach (var aircraftTypeId in aircraftTypeIds)
         {
-            authorizedAirport.AddAircraftType(newTagName);
+            authorizedAirport.AddAircraftType(aircraftTypeId);
         }
     }
 }

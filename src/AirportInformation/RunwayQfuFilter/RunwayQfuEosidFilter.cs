@@ -53,13 +53,13 @@ public class RunwayQfuEosidFilter : RunwayQfuFilterBase
             return qfus;
         }
 
-        //is have qfu eosid setting
+        // The QFUs that the EOSID settings name for this airport and aircraft type
         var eosidQfus = await QfuEosidSettingRepository.GetEosidQfusAsync(airportId, aircraftTypeId).ConfigureAwait(false);
 
         // Default choice: configured engine-out directions win; otherwise standard if any Takeoff
         // or Both direction exists; otherwise the limit setting, which then falls back to Landing
         // directions.
-        var standardEosidFlag = eosidQfus.Any()
+        var defaultRunwayEosidType = eosidQfus.Any()
             ? RunwayEosidType.LimitRunwayEosidSetting
             : qfus.Any(x => x.QfuType is QfuType.Takeoff or QfuType.Both)
                 ? RunwayEosidType.AirportRunwayStandardEosid
@@ -71,7 +71,7 @@ public class RunwayQfuEosidFilter : RunwayQfuFilterBase
 
         if (runwayEosidType == RunwayEosidType.Both)
         {
-            runwayEosidType = standardEosidFlag;
+            runwayEosidType = defaultRunwayEosidType;
         }
 
         switch (runwayEosidType)
@@ -96,10 +96,10 @@ public class RunwayQfuEosidFilter : RunwayQfuFilterBase
             // fallback.
             case RunwayEosidType.AirportRunwayStandardEosid | RunwayEosidType.LimitRunwayEosidSetting:
                 {
-                    var standardQfu = qfus.Where(x => x.QfuType is QfuType.Takeoff or QfuType.Both).ToList();
-                    if (standardQfu.Any())
+                    var standardQfus = qfus.Where(x => x.QfuType is QfuType.Takeoff or QfuType.Both).ToList();
+                    if (standardQfus.Any())
                     {
-                        qfus = standardQfu;
+                        qfus = standardQfus;
                         goto case RunwayEosidType.AirportManagementSetting;
                     }
 
@@ -110,9 +110,9 @@ public class RunwayQfuEosidFilter : RunwayQfuFilterBase
                 {
                     // Reverse of the combined case: limit setting first, standard directions only
                     // when that yields nothing.
-                    var runwayAvailableLimitSetting = eosidQfus.Any() ? ObjectMapper.Map<List<Qfu>, List<QfuCacheItem>>(eosidQfus) : qfus.Where(x => x.QfuType == QfuType.Landing).ToList();
-                    qfus = runwayAvailableLimitSetting.Any()
-                        ? runwayAvailableLimitSetting
+                    var limitSettingQfus = eosidQfus.Any() ? ObjectMapper.Map<List<Qfu>, List<QfuCacheItem>>(eosidQfus) : qfus.Where(x => x.QfuType == QfuType.Landing).ToList();
+                    qfus = limitSettingQfus.Any()
+                        ? limitSettingQfus
                         : qfus.Where(x => x.QfuType is QfuType.Takeoff or QfuType.Both).ToList();
                     goto case RunwayEosidType.AirportManagementSetting;
                 }

@@ -21,7 +21,7 @@ public class QfuFilterContextInterceptor : AbpInterceptor, ITransientDependency
     {
         // Methods without the context marker pass straight through, so unmarked methods on an
         // intercepted type pay no reflection cost beyond this check.
-        if (!QfuFilterContextHelper.IsQfuFilterContextMethod(invocation.Method, out var contextAttributeDictionary))
+        if (!QfuFilterContextHelper.IsQfuFilterContextMethod(invocation.Method, out _))
         {
             await invocation.ProceedAsync().ConfigureAwait(false);
             return;
