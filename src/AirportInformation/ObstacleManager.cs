@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Threading.Tasks;
 using IxbeRio.AirportManagement.AirportInformation.Caching;
 using IxbeRio.AirportManagement.AirportInformation.Managers;
@@ -34,8 +33,7 @@ public class ObstacleManager : DomainService, IObstacleManager
     {
         // The next code is the maximum across all obstacles plus one, so codes are unique
         // repository-wide rather than per runway direction; zero obstacles gives code 1.
-        var maxObstacleCode = await GetMaxObstacleCodeAsync().ConfigureAwait(false);
-        var obstacleCode = ++maxObstacleCode;
+        var obstacleCode = await GetMaxObstacleCodeAsync().ConfigureAwait(false) + 1;
         var qfu = await QfuRepository.GetAsync(qfuId).ConfigureAwait(false);
 
         var obstacle = new Obstacle(GuidGenerator.Create(),
@@ -123,9 +121,7 @@ public class ObstacleManager : DomainService, IObstacleManager
     /// </summary>
     public async Task<List<ObstacleCacheItem>> GetObstaclesAsync(Guid qfuId, DateTime? retrieveTime = null)
     {
-        Expression<Func<Obstacle, bool>> predictExpression = x => x.QfuId == qfuId;
-
-        return await ObstacleSnapshotManager.GetListAsync(predictExpression, retrieveTime).ConfigureAwait(false);
+        return await ObstacleSnapshotManager.GetListAsync(x => x.QfuId == qfuId, retrieveTime).ConfigureAwait(false);
     }
     #endregion
 
@@ -138,8 +134,7 @@ public class ObstacleManager : DomainService, IObstacleManager
     {
         // A new code is taken even when an existing link is found later, but it is used only on
         // insert.
-        var maxObstacleCode = await GetMaxObstacleCodeAsync().ConfigureAwait(false);
-        var obstacleCode = ++maxObstacleCode;
+        var obstacleCode = await GetMaxObstacleCodeAsync().ConfigureAwait(false) + 1;
         var qfu = await QfuRepository.GetAsync(qfuId).ConfigureAwait(false);
         var aerodromeObstacle = await AerodromeObstacleRepository.GetAsync(aerodromeObstacleId).ConfigureAwait(false);
         // Runway-relative values are computed before the lookup so they serve both the update and
@@ -267,13 +262,13 @@ public class ObstacleManager : DomainService, IObstacleManager
         var height = obstacleElevationInFeet - runwayEndElevationInFeet;
 
         // precision up to 4 digits
-        var roundedDistance = Math.Round(distance, 4);
+        distance = Math.Round(distance, 4);
         // Values are rounded to 4 decimals so recomputing the same input compares equal and does
         // not create a spurious update.
         latDistance = Math.Round(latDistance, 4);
         height = Math.Round(height, 4);
 
-        return (roundedDistance, latDistance, height);
+        return (distance, latDistance, height);
     }
 
     /// <summary>
@@ -336,8 +331,7 @@ public class ObstacleManager : DomainService, IObstacleManager
             return 0;
         }
 
-        var n = await ObstacleRepository.MaxAsync(x => x.ObstacleCode).ConfigureAwait(false);
-        return n;
+        return await ObstacleRepository.MaxAsync(x => x.ObstacleCode).ConfigureAwait(false);
     }
     #endregion
 }

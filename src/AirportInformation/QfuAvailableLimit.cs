@@ -75,7 +75,7 @@ public class QfuAvailableLimit : FullAuditedAggregateRoot<Guid>, IMultiTenant
             return;
         }
 
-        _ = AircraftTypes.RemoveAll(x => x.AircraftTypeId == aircraftTypeId);
+        AircraftTypes.RemoveAll(x => x.AircraftTypeId == aircraftTypeId);
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ public class QfuAvailableLimit : FullAuditedAggregateRoot<Guid>, IMultiTenant
     {
         Check.NotNullOrEmpty(aircraftTypeIds, nameof(aircraftTypeIds));
 
-        _ = AircraftTypes.RemoveAll(x => !aircraftTypeIds.Contains(x.AircraftTypeId));
+        AircraftTypes.RemoveAll(x => !aircraftTypeIds.Contains(x.AircraftTypeId));
     }
 
     /// <summary>
@@ -94,7 +94,7 @@ public class QfuAvailableLimit : FullAuditedAggregateRoot<Guid>, IMultiTenant
     /// </summary>
     public void RemoveAllAircraftTypes()
     {
-        _ = AircraftTypes.RemoveAll(x => x.QfuAvailableLimitId == Id);
+        AircraftTypes.RemoveAll(x => x.QfuAvailableLimitId == Id);
     }
 
     private bool IsInAircraftTypes(Guid aircraftTypeId)

@@ -69,7 +69,7 @@ namespace IxbeRio.AirportManagement.AirportInformation
                 return;
             }
 
-            _ = AircraftTypes.RemoveAll(x => x.AircraftTypeId == aircraftTypeId);
+            AircraftTypes.RemoveAll(x => x.AircraftTypeId == aircraftTypeId);
         }
 
         /// <summary>
@@ -79,12 +79,12 @@ namespace IxbeRio.AirportManagement.AirportInformation
         {
             Check.NotNullOrEmpty(aircraftTypeIds, nameof(aircraftTypeIds));
 
-            _ = AircraftTypes.RemoveAll(x => !aircraftTypeIds.Contains(x.AircraftTypeId));
+            AircraftTypes.RemoveAll(x => !aircraftTypeIds.Contains(x.AircraftTypeId));
         }
 
         public void RemoveAllAircraftTypes()
         {
-            _ = AircraftTypes.RemoveAll(x => x.QfuEosidSettingId == Id);
+            AircraftTypes.RemoveAll(x => x.QfuEosidSettingId == Id);
         }
 
         private bool IsInAircraftTypes(Guid aircraftTypeId)
@@ -117,7 +117,7 @@ namespace IxbeRio.AirportManagement.AirportInformation
                 return;
             }
 
-            _ = Qfus.RemoveAll(x => x.QfuId == qfuId);
+            Qfus.RemoveAll(x => x.QfuId == qfuId);
         }
 
         /// <summary>
@@ -127,12 +127,12 @@ namespace IxbeRio.AirportManagement.AirportInformation
         {
             Check.NotNullOrEmpty(qfuIds, nameof(qfuIds));
 
-            _ = Qfus.RemoveAll(x => !qfuIds.Contains(x.QfuId));
+            Qfus.RemoveAll(x => !qfuIds.Contains(x.QfuId));
         }
 
         public void RemoveAllQfus()
         {
-            _ = Qfus.RemoveAll(x => x.QfuEosidSettingId == Id);
+            Qfus.RemoveAll(x => x.QfuEosidSettingId == Id);
         }
 
         private bool IsInQfus(Guid qfuId)

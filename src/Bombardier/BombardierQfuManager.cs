@@ -271,14 +271,12 @@ namespace IxbeRio.AirportManagement.Bombardier
             }
 
 
-            var concreteQfus = qfuWithRunways.Select(x => new BombardierQfuWithRunwayCacheItem
+            return qfuWithRunways.Select(x => new BombardierQfuWithRunwayCacheItem
             {
                 Runway = x.Runway,
                 Qfu = x.Qfu,
                 BombardierQfu = bombardierQfuMap.GetValueOrDefault(x.Qfu.Id),
             }).ToList();
-
-            return concreteQfus;
         }
 
 
@@ -303,13 +301,11 @@ namespace IxbeRio.AirportManagement.Bombardier
             }
 
 
-            var concreteQfus = qfus.Select(qfu => new BombardierQfuWithQfuCacheItem
+            return qfus.Select(qfu => new BombardierQfuWithQfuCacheItem
             {
                 Qfu = qfu,
                 BombardierQfu = bombardierQfuMap.GetValueOrDefault(qfu.Id),
             }).ToList();
-
-            return concreteQfus;
         }
     }
 }

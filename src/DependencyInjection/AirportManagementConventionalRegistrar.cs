@@ -22,9 +22,7 @@ public class AirportManagementConventionalRegistrar : DefaultConventionalRegistr
 
     private static bool IsRunwayQfuFilter(Type type)
     {
-        var runwayQfuFilterType = typeof(IRunwayQfuFilter);
-
-        return runwayQfuFilterType.IsAssignableFrom(type);
+        return typeof(IRunwayQfuFilter).IsAssignableFrom(type);
     }
 
     public override void AddType(IServiceCollection services, Type type)

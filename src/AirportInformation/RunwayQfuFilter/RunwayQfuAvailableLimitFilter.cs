@@ -58,6 +58,6 @@ public class RunwayQfuAvailableLimitFilter : RunwayQfuFilterBase
                 .WithData("reason", L["QfuAvailableLimit"]);
         }
 
-        return filteredQfus.ToList();
+        return filteredQfus;
     }
 }

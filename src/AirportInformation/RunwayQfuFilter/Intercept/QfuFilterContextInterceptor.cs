@@ -108,7 +108,7 @@ public class QfuFilterContextInterceptor : AbpInterceptor, ITransientDependency
             }
             else if (methodConstantConcernAttrDic.TryGetValue(nameof(context.TakeoffLandingStage), out var constantConcernAttr))
             {
-                context.TakeoffLandingStage = (TakeoffLandingStage)(object)constantConcernAttr.Value;
+                context.TakeoffLandingStage = (TakeoffLandingStage)constantConcernAttr.Value;
             }
             else
             {
