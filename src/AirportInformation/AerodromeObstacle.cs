@@ -32,7 +32,7 @@ public class AerodromeObstacle : FullAuditedAggregateRoot<Guid>, IMultiTenant
             throw new ArgumentOutOfRangeException(
                 paramName: nameof(magneticBearing),
                 actualValue: magneticBearing,
-                message: "The value of 'magneticBearing' cannot be lower than " + 0.ToString()
+                message: "The value of 'magneticBearing' cannot be lower than 0"
             );
         }
 
@@ -41,7 +41,7 @@ public class AerodromeObstacle : FullAuditedAggregateRoot<Guid>, IMultiTenant
             throw new ArgumentOutOfRangeException(
                 paramName: nameof(magneticBearing),
                 actualValue: magneticBearing,
-                message: "The value of 'magneticBearing' cannot be greater than " + 360.ToString()
+                message: "The value of 'magneticBearing' cannot be greater than 360"
             );
         }
 

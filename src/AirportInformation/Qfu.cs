@@ -83,11 +83,11 @@ namespace IxbeRio.AirportManagement.AirportInformation
             // outside throws ArgumentOutOfRangeException.
             if (magneticBearing < 0)
             {
-                throw new ArgumentOutOfRangeException(nameof(magneticBearing), magneticBearing, @"The value of 'magneticBearing' cannot be lower than " + 0);
+                throw new ArgumentOutOfRangeException(nameof(magneticBearing), magneticBearing, "The value of 'magneticBearing' cannot be lower than 0");
             }
             if (magneticBearing > 360)
             {
-                throw new ArgumentOutOfRangeException(nameof(magneticBearing), magneticBearing, @"The value of 'magneticBearing' cannot be greater than " + 360);
+                throw new ArgumentOutOfRangeException(nameof(magneticBearing), magneticBearing, "The value of 'magneticBearing' cannot be greater than 360");
             }
 
             QfuCode = qfuCode;

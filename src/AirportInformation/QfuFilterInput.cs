@@ -2,6 +2,7 @@ using System;
 using Volo.Abp.Data;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter;
 using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Attributes;
+using IxbeRio.AirportManagement.AirportInformation.RunwayQfuFilter.Context;
 
 namespace IxbeRio.AirportManagement.AirportInformation
 {
@@ -14,10 +15,10 @@ namespace IxbeRio.AirportManagement.AirportInformation
         [QfuFilterContextPropertyConcern("TakeoffLandingStage", nameof(Stage))]
         public TakeoffLandingStage Stage { get; set; }
 
-        [QfuFilterContextPropertyConcern("AircraftTypeId", nameof(AircraftTypeId))]
+        [QfuFilterContextPropertyConcern(QfuFilterContextConcerns.AircraftTypeId, nameof(AircraftTypeId))]
         public Guid AircraftTypeId { get; set; }
 
-        [QfuFilterContextPropertyConcern("RunwayEosidType", nameof(RunwayEosidType))]
+        [QfuFilterContextPropertyConcern(QfuFilterContextConcerns.RunwayEosidType, nameof(RunwayEosidType))]
         public RunwayEosidType RunwayEosidType { get; set; }
 
         /// <summary>

@@ -30,7 +30,7 @@ public class RemoveDisplacedThresholdRunwayQfuFilter : RunwayQfuFilterBase
         if (!qfus.Any())
         {
             var airportIcaoIdentifier = QfuFilterContextInfo.GetContext()
-                .GetValueOrDefault<string?>("AirportIcaoIdentifier");
+                .GetValueOrDefault<string?>(QfuFilterContextConcerns.AirportIcaoIdentifier);
             throw new BusinessException("AirportManagement:010004")
                 .WithData("airportIcaoIdentifier", airportIcaoIdentifier)
                 .WithData("reason", L["NoFullLengthRunways"]);

@@ -33,7 +33,7 @@ public class RunwayQfuAvailableLimitFilter : RunwayQfuFilterBase
 
         // Without an aircraft type (absent or empty Guid) there is nothing to match limits
         // against, so the input list passes through unchanged.
-        if (context.GetValueOrDefault<Guid?>("AircraftTypeId") is not { } aircraftTypeId || aircraftTypeId == Guid.Empty)
+        if (context.GetValueOrDefault<Guid?>(QfuFilterContextConcerns.AircraftTypeId) is not { } aircraftTypeId || aircraftTypeId == Guid.Empty)
         {
             return qfus;
         }
@@ -52,7 +52,7 @@ public class RunwayQfuAvailableLimitFilter : RunwayQfuFilterBase
         // empty list to later steps.
         if (!filteredQfus.Any())
         {
-            var airportIcaoIdentifier = context.GetValueOrDefault<string>("AirportIcaoIdentifier");
+            var airportIcaoIdentifier = context.GetValueOrDefault<string>(QfuFilterContextConcerns.AirportIcaoIdentifier);
             throw new BusinessException("AirportManagement:010004", logLevel: Microsoft.Extensions.Logging.LogLevel.Warning)
                 .WithData("airportIcaoIdentifier", airportIcaoIdentifier)
                 .WithData("reason", L["QfuAvailableLimit"]);

@@ -30,7 +30,7 @@ public class RunwayQfuEosidFilter : RunwayQfuFilterBase
     {
         var context = QfuFilterContextInfo.GetContext();
 
-        if (context.GetValueOrDefault<Guid?>("AircraftTypeId") is not { } aircraftTypeId || aircraftTypeId == Guid.Empty)
+        if (context.GetValueOrDefault<Guid?>(QfuFilterContextConcerns.AircraftTypeId) is not { } aircraftTypeId || aircraftTypeId == Guid.Empty)
         {
             return qfus;
         }
@@ -67,7 +67,7 @@ public class RunwayQfuEosidFilter : RunwayQfuFilterBase
 
         // Both means no explicit preference, so it is replaced by the default above; a combined
         // flag value is handled separately by its own case.
-        var runwayEosidType = context.GetValueOrDefault("RunwayEosidType", RunwayEosidType.Both);
+        var runwayEosidType = context.GetValueOrDefault(QfuFilterContextConcerns.RunwayEosidType, RunwayEosidType.Both);
 
         if (runwayEosidType == RunwayEosidType.Both)
         {

@@ -13,14 +13,14 @@ public static class QfuFilterContextExtensions
         // Use scope.
         var context = QfuFilterContextInfo.GetContext();
 
-        var existed = context.GetValueOrDefault<string>("AirportIcaoIdentifier");
+        var existed = context.GetValueOrDefault<string>(QfuFilterContextConcerns.AirportIcaoIdentifier);
         // A blank stored identifier counts as absent and is looked up again.
         if (!existed.IsNullOrWhiteSpace())
         {
             return existed;
         }
          
-        return await context.GetOrAddValueAsync("AirportIcaoIdentifier", async () =>
+        return await context.GetOrAddValueAsync(QfuFilterContextConcerns.AirportIcaoIdentifier, async () =>
         {
             var airport = await airportRepository.GetAsync(airportId).ConfigureAwait(false);
             // The repository lookup throws when the airport does not exist.
